@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.ServiceModel.DomainServices.Client.ApplicationServices;
+
+namespace FileUploadCenter
+{
+    public sealed class WebContext : WebContextBase
+    {
+        public WebContext()
+        {
+        }
+
+        public static WebContext Current
+        {
+            get { return (WebContext)WebContextBase.Current; }
+        }
+    }
+}
