@@ -78,7 +78,7 @@ namespace FileUploadModel
             }
         }
 
-        public FileInfo FileInfo { get; set; }
+        public FileInfo LocalPath { get; set; }
 
         public string ServerUrl { get; set; }
 

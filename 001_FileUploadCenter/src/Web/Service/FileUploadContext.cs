@@ -7,7 +7,6 @@ namespace FileUploadCenter.Web.Service
     using System.ServiceModel.DomainServices.Client;
     using System.ServiceModel.DomainServices.Client.ApplicationServices;
     using System.Windows.Browser;
-    using Web.Entity;
     
     /// <summary>
     /// Client proxy for the file upload domain service. It declares no entity sets, so every call
@@ -36,6 +35,14 @@ namespace FileUploadCenter.Web.Service
         public FileUploadContext(DomainClient domainClient) : 
                 base(domainClient)
         {
+        }
+
+        /// <summary>
+        /// Scheme, host and port of the hosting page, where FileUploadService.svc sits.
+        /// </summary>
+        public string Domain
+        {
+            get { return HtmlPage.Document.DocumentUri.GetLeftPart(UriPartial.Authority); }
         }
         
         public InvokeOperation<System.Collections.Generic.List<UploadFileInfoContract>> CancelUpload(System.Collections.Generic.List<UploadFileInfoContract> files, Action<InvokeOperation<System.Collections.Generic.List<UploadFileInfoContract>>> callback, object userState)
