@@ -16,13 +16,13 @@ using Xunit;
 namespace FileUploadCenter.Tests
 {
     /// <summary>The page as the stand-in plug-in starts it and as its commands drive it.</summary>
-    public class PageTests
+    public abstract class HostedPage
     {
         protected readonly List<string> printed = new List<string>();
         protected readonly string folder = Directory.CreateTempSubdirectory().FullName;
         protected string dialogAnswer = "";
 
-        public PageTests()
+        protected HostedPage()
         {
             Plugin.Print = line => { lock (printed) printed.Add(line); };
             Plugin.ReadLine = () => dialogAnswer;
@@ -80,6 +80,21 @@ namespace FileUploadCenter.Tests
             lock (printed)
                 return printed.Contains(line);
         }
+
+        /// <summary>Waits, reading on the UI thread, until the condition holds.</summary>
+        protected static void WaitFor(Func<bool> condition)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (bool done = false; !done; Plugin.Invoke(() => done = condition()))
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+    }
+
+    public class PageTests : HostedPage
+    {
 
         [Fact]
         public void StartLogsTheDomainAndNeedsAWholeFSize()
