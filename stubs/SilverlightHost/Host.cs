@@ -26,7 +26,16 @@ namespace SilverlightHost
                 return 1;
             }
             for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit";)
-                Run(line);
+            {
+                try
+                {
+                    Run(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + e.Message);
+                }
+            }
             return 0;
         }
 
