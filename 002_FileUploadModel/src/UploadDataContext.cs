@@ -27,10 +27,11 @@ namespace FileUploadModel
 
         private void _list_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
+            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add ||
+                e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
             {
-                // Only added items get a handler, and none is ever unhooked; removed files stay
-                // subscribed.
+                // Added and replacing items get a handler, and none is ever unhooked; removed files
+                // stay subscribed.
                 foreach (UploadFileInfo info in e.NewItems)
                 {
                     info.PropertyChanged += info_PropertyChanged;
@@ -60,9 +61,14 @@ namespace FileUploadModel
             }
             set
             {
-                // The new list gets no CollectionChanged handler, so later adds to it do not
-                // refresh the totals.
+                // The new list and its files get the handlers, so later changes refresh the totals.
                 _list = value;
+                if (_list != null)
+                {
+                    _list.CollectionChanged += _list_CollectionChanged;
+                    foreach (UploadFileInfo info in _list)
+                        info.PropertyChanged += info_PropertyChanged;
+                }
                 PropertyChangedHandler("UploadFileList");
             }
         }

@@ -50,6 +50,14 @@ namespace FileUploadCenter.Tests
             context.UploadFileList.Remove(first);
             Assert.Equal(0, context.TotalUploaded);
             Assert.Equal(0, context.TotalUploadedPercent);
+
+            var list = new UploadFileCollection { new UploadFileInfo { FileSize = 100 } };
+            context.UploadFileList = list;
+            changed.Clear();
+            list[0].Uploaded = 50;
+            list.Add(new UploadFileInfo { FileSize = 100 });
+            Assert.Equal(9, changed.Count);
+            Assert.Equal(25, context.TotalUploadedPercent);
         }
 
         [Fact]
