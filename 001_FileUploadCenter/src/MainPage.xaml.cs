@@ -219,7 +219,7 @@ namespace FileUploadCenter
         //文件上传的主流程：从文件中读出一块写进byteStract并上传
         private void UploadFileConfigBlock(UploadFileInfo fileInfo)
         {
-            if (uploadKey == string.Empty && fileNames.ContainsKey(uploadKey) && fileNames[uploadKey])
+            if (uploadKey != string.Empty && fileNames.ContainsKey(uploadKey) && fileNames[uploadKey])
                 return;
 
             lock (this)

@@ -91,6 +91,19 @@ namespace FileUploadCenter.Tests
             Assert.Equal(File.ReadAllBytes(second), File.ReadAllBytes(list[1].GetProperty("serverUrl").GetString()));
             Assert.Empty(Rows);
             Assert.True(Button("btnAddFile").IsEnabled && !Button("btnUpload").IsEnabled && !Button("btnClearAll").IsEnabled);
+
+            // Files the server holds whole, shown as sent as a confirmed cancel leaves them, finish once.
+            AddFiles(first, second);
+            Plugin.Invoke(() => Rows.ForEach(file =>
+            {
+                File.Copy(file.LocalPath.FullName, Path.Combine(uploads, file.FileId));
+                file.Uploaded = file.FileSize;
+            }));
+            Host.Run("click btnUpload");
+            WaitFor(() => Rows.Count == 0);
+            System.Threading.Thread.Sleep(500);
+            lock (printed)
+                Assert.Equal(2, printed.Count(line => line.StartsWith("page: uploadCompleted(")));
         }
 
         [Fact]
