@@ -117,7 +117,7 @@ namespace FileUploadCenter
                     // record.
                     string md5 = MD5.GetMd5String(string.Concat(new object[] { cip, fi.Name, fi.Length, DateTime.Now.ToString("yyyyMMddHHmmssfff") }));
 
-                    if (context.UploadFileList.FirstOrDefault(f => f.FileId == md5) != null)    //查看文件是否已存在上传列表
+                    if (context.UploadFileList.FirstOrDefault(f => f.LocalPath.FullName == fi.FullName) != null)    //查看文件是否已存在上传列表
                     {
                         continue;
                     }
@@ -153,7 +153,7 @@ namespace FileUploadCenter
         /// </summary>
         private bool CheckFileSize(long size)
         {
-            return size <= 51200000;
+            return size <= maxFileSize;
         }
 
         private void btnUpload_Click(object sender, RoutedEventArgs e)

@@ -120,6 +120,10 @@ namespace FileUploadCenter.Tests
             Assert.Equal(new[] { "a.jpg:10:0", "b.png:20:0" }, Rows.Select(f => f.FileName + ":" + f.FileSize + ":" + f.Uploaded));
             Assert.Single(printed, "message: 文件过大,无法上传");
             Assert.True(Button("btnUpload").IsEnabled);
+
+            Start(FreePort(), fSize: "15");
+            AddFiles(NewFile("c.jpg", 20));
+            Assert.Empty(Rows);
         }
 
         [Fact]
