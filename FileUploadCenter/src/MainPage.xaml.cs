@@ -30,13 +30,13 @@ namespace FileUploadCenter
         private string uploadKey = string.Empty;
 
         //上传标识是否已全部完成
-        Dictionary<string, bool> fileNames = new Dictionary<string, bool>();
+        Dictionary<string, bool> uploadKeyFinished = new Dictionary<string, bool>();
 
         public MainPage()
         {
             InitializeComponent();
 
-            btnCancel.Visibility = System.Windows.Visibility.Collapsed;//隐藏"取消"按钮
+            btnCancel.Visibility = Visibility.Collapsed;//隐藏"取消"按钮
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace FileUploadCenter
                     // The id hashes cip, the file name, the length and the current time to the
                     // millisecond. This value is also the key the server uses for the file's
                     // record.
-                    string md5 = MD5.GetMd5String(string.Concat(new object[] { cip, fi.Name, fi.Length, DateTime.Now.ToString("yyyyMMddHHmmssfff") }));
+                    string md5 = MD5.GetMd5String(cip + fi.Name + fi.Length + DateTime.Now.ToString("yyyyMMddHHmmssfff"));
 
                     if (context.UploadFileList.FirstOrDefault(f => f.LocalPath.FullName == fi.FullName) != null)    //查看文件是否已存在上传列表
                     {
@@ -130,7 +130,7 @@ namespace FileUploadCenter
                         continue;
                     }
 
-                    FileUploadModel.UploadFileInfo uFile = new FileUploadModel.UploadFileInfo();
+                    UploadFileInfo uFile = new UploadFileInfo();
                     uFile.FileId = md5;
                     uFile.FileName = fi.Name;
                     uFile.FileSize = fi.Length;
@@ -168,10 +168,10 @@ namespace FileUploadCenter
             btnClearAll.IsEnabled = true;
             btnCancel.IsEnabled = true;
 
-            // This key marks the current upload run. fileNames records whether that run has
-            // finished.
+            // This key marks the current upload run. uploadKeyFinished records whether that run
+            // has finished.
             uploadKey = MD5.GetMd5String(DateTime.Now.ToString());
-            fileNames.Add(uploadKey, false);
+            uploadKeyFinished.Add(uploadKey, false);
 
             foreach (UploadFileInfo fileInfo in context.UploadFileList)
             {
@@ -219,7 +219,7 @@ namespace FileUploadCenter
         //文件上传的主流程：从文件中读出一块写进byteStract并上传
         private void UploadFileConfigBlock(UploadFileInfo fileInfo)
         {
-            if (uploadKey != string.Empty && fileNames.ContainsKey(uploadKey) && fileNames[uploadKey])
+            if (uploadKey != string.Empty && uploadKeyFinished.ContainsKey(uploadKey) && uploadKeyFinished[uploadKey])
                 return;
 
             lock (this)
@@ -237,7 +237,7 @@ namespace FileUploadCenter
                     FileStream localFileStream = fileInfo.LocalPath.OpenRead();
                     // The read starts at Uploaded, the offset the server last confirmed, not at a
                     // local count. That lets a restarted upload resume where the server left off.
-                    localFileStream.Seek((long)fileInfo.Uploaded, SeekOrigin.Begin);
+                    localFileStream.Seek(fileInfo.Uploaded, SeekOrigin.Begin);
 
                     int readSize = blockSize;
                     // The last block is cut to the bytes left. For example, a 1,000,000-byte file
@@ -277,7 +277,7 @@ namespace FileUploadCenter
                 else if (context.TotalUploaded >= context.TotalFileSize)
                 {
                     //所有文件上传完毕
-                    fileNames[uploadKey] = true;
+                    uploadKeyFinished[uploadKey] = true;
                     // The delay runs UploadFinished after a second instead of inside this
                     // callback, while the lock is still held.
                     UIHelper.SetTimeout(1000, UploadFinished);
@@ -316,7 +316,7 @@ namespace FileUploadCenter
                    {
                        Message = "你确定要取消所有上传任务吗？文件将不能继续上传"
                    };
-                win.Closed += new EventHandler(win_Closed);
+                win.Closed += win_Closed;
                 win.Show();
             }
         }
@@ -376,7 +376,7 @@ namespace FileUploadCenter
 
             // The key is cleared at once, not in the callback, so a later upload starts with a
             // fresh key.
-            fileNames.Remove(uploadKey);
+            uploadKeyFinished.Remove(uploadKey);
             uploadKey = string.Empty;
         }
 
@@ -437,7 +437,7 @@ namespace FileUploadCenter
                 });
             }
             dataContext.CancelUpload(upInfo, null, null);
-            fileNames.Remove(uploadKey);
+            uploadKeyFinished.Remove(uploadKey);
             uploadKey = string.Empty;
         }
 
@@ -453,14 +453,11 @@ namespace FileUploadCenter
             foreach (UploadFileInfo fileInfo in this.context.UploadFileList)
             {
                 i++;
-                fileListStr = string.Concat(new object[]
-                {
-                    fileListStr,
-                    "{\"fileName\":\"", fileInfo.FileName,
-                    "\",\"fileSize\":", fileInfo.FileSize,
-                    ",\"serverUrl\":\"", fileInfo.ServerUrl,
-                    "\"}"
-                });
+                fileListStr = fileListStr +
+                    "{\"fileName\":\"" + fileInfo.FileName +
+                    "\",\"fileSize\":" + fileInfo.FileSize +
+                    ",\"serverUrl\":\"" + fileInfo.ServerUrl +
+                    "\"}";
                 if (i != this.context.UploadFileList.Count)
                     fileListStr = fileListStr + ",";
             }
