@@ -22,15 +22,15 @@ namespace FileUploadModel
             {
                 // Thresholds are binary powers: 1073741824 is 1024³, so 1610612736 bytes divides
                 // to 1.5 and rounds to two decimals.
-                result = PercentConverter.ႰႷ((double) size/1073741824d, 2, 705, 656) + PercentConverter.ႰႰ(822959692);
+                result = Math.Round(size / 1073741824d, 2) + PercentConverter.ႰႰ(822959692);
             }
             else if (size >= 1048576L)
             {
-                result = PercentConverter.ႰႷ((double) size/1048576d, 2, 84, 5) + PercentConverter.ႰႰ(822959683);
+                result = Math.Round(size / 1048576d, 2) + PercentConverter.ႰႰ(822959683);
             }
             else if (size >= 1024L)
             {
-                result = PercentConverter.ႰႷ((double) size/1024d, 2, 265, 344) + PercentConverter.ႰႰ(822959682);
+                result = Math.Round(size / 1024d, 2) + PercentConverter.ႰႰ(822959682);
             }
             else
             {
