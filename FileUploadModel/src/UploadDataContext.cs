@@ -109,7 +109,7 @@ namespace FileUploadModel
                     return 0;
                 // Dividing as doubles keeps fractions, and rounding to 2 places gives e.g. 1536 of
                 // 4096 bytes as 37.5.
-                return Math.Round((double)(((double)this.TotalUploaded / (double)this.TotalFileSize) * 100), 2);
+                return Math.Round((double)this.TotalUploaded / this.TotalFileSize * 100, 2);
             }
         }
     }

@@ -7,24 +7,18 @@ namespace FileUploadModel
 {
     public class UploadFileInfo : INotifyPropertyChanged
     {
-        private PropertyChangedEventHandler propertyChangedHandler;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         private long fileSize = 0;
         private long uploaded = 0;
-
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add { this.propertyChangedHandler = (PropertyChangedEventHandler)Delegate.Combine(this.propertyChangedHandler, value); }
-            remove { this.propertyChangedHandler = (PropertyChangedEventHandler)Delegate.Remove(this.propertyChangedHandler, value); }
-        }
 
         /// <summary>
         /// Does nothing when no handler is attached.
         /// </summary>
         protected void PropertyChangedHandler(string propertyName)
         {
-            if (this.propertyChangedHandler != null)
-                this.propertyChangedHandler(this, new PropertyChangedEventArgs(propertyName));
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
@@ -74,7 +68,7 @@ namespace FileUploadModel
                 // Returns 0 while FileSize is 0 so a size not yet set never divides by zero.
                 // Otherwise it rounds to two decimals, e.g. 512 of 2048 bytes gives 25. Uploaded
                 // is not capped, so it can exceed 100.
-                return FileSize == 0 ? 0 : Math.Round(((double)Uploaded / (double)FileSize) * 100, 2);
+                return FileSize == 0 ? 0 : Math.Round((double)Uploaded / FileSize * 100, 2);
             }
         }
 
